@@ -37,7 +37,7 @@ internal static class Program
         
         for (int i = 0; i < dirList.Count; ++i)
         {
-            DirectoryInfo dd = new DirectoryInfo(path3 + dirList[i].ToString() + @"\");
+            DirectoryInfo dd = new DirectoryInfo(path3 + dirList[i].Name + @"\");
             try
             {
                 DirectoryInfo destinationWin = new DirectoryInfo(dd.FullName + @"\WINDOWS");
