@@ -18,7 +18,8 @@ public class ProgramTests : IDisposable
     // Writes a Mono registry whose ProfileList names the temporary profiles root, then runs the program.
     string Run(string exe, bool display)
     {
-        string key = Path.Combine(temp, "registry", "LocalMachine", "software", "microsoft", "windows nt", "currentversion", "profilelist");
+        string registry = Path.Combine(temp, "registry");
+        string key = Path.Combine(registry, "LocalMachine", "software", "microsoft", "windows nt", "currentversion", "profilelist");
         Directory.CreateDirectory(key);
         File.WriteAllText(Path.Combine(key, "values.xml"),
             $"<values><value name=\"ProfilesDirectory\" type=\"string\">{Profiles}</value></values>");
@@ -26,7 +27,7 @@ public class ProgramTests : IDisposable
         if (display) { start.ArgumentList.Add("-a"); start.ArgumentList.Add("mono"); }
         start.ArgumentList.Add(exe);
         start.Environment["MONO_IOMAP"] = "all";
-        start.Environment["MONO_REGISTRY_PATH"] = Path.Combine(temp, "registry");
+        start.Environment["MONO_REGISTRY_PATH"] = registry;
         using var process = Process.Start(start);
         string output = process.StandardOutput.ReadToEnd();
         process.WaitForExit();
