@@ -51,14 +51,21 @@ internal static class Program
                     // profile.
                     File.Copy(path + @"\twain_32.dll", dd.FullName + @"\WINDOWS\twain_32.dll");
                 }
-                catch (Exception e) { }
+                catch (Exception e)
+                {
+                    // Any other failure leaves the profile without the dll, so it is reported.
+                    if (!File.Exists(dd.FullName + @"\WINDOWS\twain_32.dll"))
+                    {
+                        Console.WriteLine("Failed to copy. Reason: " + e.Message);
+                    }
+                }
                 // This copy has its own try so the data source folder is still copied when the dll
                 // step fails.
                 try
                 {
                 CopyAll(sourceDirectory, new DirectoryInfo(dd.FullName + @"\WINDOWS\twain_32\TSScanDS"));
             }
-                catch (Exception e) { }
+                catch (Exception e) { Console.WriteLine("Failed to copy. Reason: " + e.Message); }
             }
             catch (Exception e) { }
         }
