@@ -17,44 +17,42 @@ internal static class Program
     {
         List<DirectoryInfo> dirList = new List<DirectoryInfo>();
 
-        string path2 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList").GetValue("ProfilesDirectory").ToString();
-        string path3 = path2 + @"\";
+        string profilesDirectory = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList").GetValue("ProfilesDirectory").ToString();
 
-        DirectoryInfo di = new DirectoryInfo(path2);
-        DirectoryInfo[] sdi = di.GetDirectories();
+        DirectoryInfo[] directories = new DirectoryInfo(profilesDirectory).GetDirectories();
 
-        foreach (DirectoryInfo dri in sdi)
+        foreach (DirectoryInfo directory in directories)
         {
             // Hidden profile folders are left out and get no copies.
-            if ((File.GetAttributes(dri.FullName) & FileAttributes.Hidden) != FileAttributes.Hidden)
+            if ((File.GetAttributes(directory.FullName) & FileAttributes.Hidden) != FileAttributes.Hidden)
             {
-                dirList.Add(dri);
+                dirList.Add(directory);
             }
         }
         // The dll and the TSScanDS folder are read from the folder holding the running executable.
-        string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-        DirectoryInfo sourceDirectory = new DirectoryInfo(path + @"\TSScanDS");
+        string exeDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+        DirectoryInfo sourceDirectory = new DirectoryInfo(exeDirectory + @"\TSScanDS");
         
         for (int i = 0; i < dirList.Count; ++i)
         {
-            DirectoryInfo dd = new DirectoryInfo(path3 + dirList[i].Name + @"\");
+            DirectoryInfo profile = new DirectoryInfo(profilesDirectory + @"\" + dirList[i].Name + @"\");
             try
             {
-                DirectoryInfo destinationWin = new DirectoryInfo(dd.FullName + @"\WINDOWS");
-                DirectoryInfo destinationtwain_32Main = new DirectoryInfo(dd.FullName + @"\WINDOWS\twain_32");
+                DirectoryInfo destinationWin = new DirectoryInfo(profile.FullName + @"\WINDOWS");
+                DirectoryInfo destinationTwain32 = new DirectoryInfo(profile.FullName + @"\WINDOWS\twain_32");
                 try
                 {
                     destinationWin.Create();
-                    destinationtwain_32Main.Create();
+                    destinationTwain32.Create();
                     // File.Copy without overwrite throws when the dll is already there, so an
                     // existing copy is kept and the rest of this block is skipped for that
                     // profile.
-                    File.Copy(path + @"\twain_32.dll", dd.FullName + @"\WINDOWS\twain_32.dll");
+                    File.Copy(exeDirectory + @"\twain_32.dll", profile.FullName + @"\WINDOWS\twain_32.dll");
                 }
                 catch (Exception e)
                 {
                     // Any other failure leaves the profile without the dll, so it is reported.
-                    if (!File.Exists(dd.FullName + @"\WINDOWS\twain_32.dll"))
+                    if (!File.Exists(profile.FullName + @"\WINDOWS\twain_32.dll"))
                     {
                         Console.WriteLine("Failed to copy. Reason: " + e.Message);
                     }
@@ -63,11 +61,11 @@ internal static class Program
                 // step fails.
                 try
                 {
-                CopyAll(sourceDirectory, new DirectoryInfo(dd.FullName + @"\WINDOWS\twain_32\TSScanDS"));
+                CopyAll(sourceDirectory, new DirectoryInfo(profile.FullName + @"\WINDOWS\twain_32\TSScanDS"));
             }
                 catch (Exception e) { Console.WriteLine("Failed to copy. Reason: " + e.Message); }
             }
-            catch (Exception e) { }
+            catch (Exception) { }
         }
         Application.Exit();
 
