@@ -12,48 +12,48 @@ namespace Uninstaller
 		{
 			// ProfilesDirectory is the root holding every user's profile folder; a missing key or
 			// value throws here and ends the run.
-			string text2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList").GetValue("ProfilesDirectory").ToString();
-			DirectoryInfo[] directories = new DirectoryInfo(text2).GetDirectories();
-			List<DirectoryInfo> list = new List<DirectoryInfo>();
-			foreach (DirectoryInfo directoryInfo in directories)
+			string profilesDirectory = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList").GetValue("ProfilesDirectory").ToString();
+			DirectoryInfo[] directories = new DirectoryInfo(profilesDirectory).GetDirectories();
+			List<DirectoryInfo> dirList = new List<DirectoryInfo>();
+			foreach (DirectoryInfo directory in directories)
 			{
 				// Hidden profile folders are skipped; only visible ones are cleaned.
-				if ((File.GetAttributes(directoryInfo.FullName) & FileAttributes.Hidden) != FileAttributes.Hidden)
+				if ((File.GetAttributes(directory.FullName) & FileAttributes.Hidden) != FileAttributes.Hidden)
 				{
-					list.Add(directoryInfo);
+					dirList.Add(directory);
 				}
 			}
-			foreach (DirectoryInfo directoryInfo2 in list)
+			foreach (DirectoryInfo profile in dirList)
 			{
 				// One try covers all four deletions for a profile, so the first failure skips that
 				// profile's remaining folders and moves on to the next profile.
 				try
 				{
-					DirectoryInfo directoryInfo3 = new DirectoryInfo(directoryInfo2.FullName + "\\WINDOWS\\twain_32\\TSScanDS");
-					if (directoryInfo3.Exists)
+					DirectoryInfo dataSourceFolder = new DirectoryInfo(profile.FullName + "\\WINDOWS\\twain_32\\TSScanDS");
+					if (dataSourceFolder.Exists)
 					{
-						Console.WriteLine("Deleting: " + directoryInfo3.FullName);
-						Directory.Delete(directoryInfo3.FullName, true);
+						Console.WriteLine("Deleting: " + dataSourceFolder.FullName);
+						Directory.Delete(dataSourceFolder.FullName, true);
 					}
-					DirectoryInfo directoryInfo4 = new DirectoryInfo(directoryInfo2.FullName + "\\WINDOWS\\twain_32\\TSScanDS_DriverUI");
-					if (directoryInfo4.Exists)
+					DirectoryInfo twainDriverUIFolder = new DirectoryInfo(profile.FullName + "\\WINDOWS\\twain_32\\TSScanDS_DriverUI");
+					if (twainDriverUIFolder.Exists)
 					{
-						Console.WriteLine("Deleting: " + directoryInfo4.FullName);
-						Directory.Delete(directoryInfo4.FullName, true);
+						Console.WriteLine("Deleting: " + twainDriverUIFolder.FullName);
+						Directory.Delete(twainDriverUIFolder.FullName, true);
 					}
-					DirectoryInfo directoryInfo5 = new DirectoryInfo(directoryInfo2.FullName + "\\WINDOWS\\TSScanDS_DriverUI");
-					if (directoryInfo5.Exists)
+					DirectoryInfo windowsDriverUIFolder = new DirectoryInfo(profile.FullName + "\\WINDOWS\\TSScanDS_DriverUI");
+					if (windowsDriverUIFolder.Exists)
 					{
-						Console.WriteLine("Deleting: " + directoryInfo5.FullName);
-						Directory.Delete(directoryInfo5.FullName, true);
+						Console.WriteLine("Deleting: " + windowsDriverUIFolder.FullName);
+						Directory.Delete(windowsDriverUIFolder.FullName, true);
 					}
 					// This repeats the check above with the same path; after a successful delete
 					// Exists is false, so it normally does nothing.
-					DirectoryInfo directoryInfo6 = new DirectoryInfo(directoryInfo2.FullName + "\\WINDOWS\\TSScanDS_DriverUI");
-					if (directoryInfo6.Exists)
+					DirectoryInfo windowsDriverUIFolderAgain = new DirectoryInfo(profile.FullName + "\\WINDOWS\\TSScanDS_DriverUI");
+					if (windowsDriverUIFolderAgain.Exists)
 					{
-						Console.WriteLine("Deleting: " + directoryInfo6.FullName);
-						Directory.Delete(directoryInfo6.FullName, true);
+						Console.WriteLine("Deleting: " + windowsDriverUIFolderAgain.FullName);
+						Directory.Delete(windowsDriverUIFolderAgain.FullName, true);
 					}
 				}
 				catch (Exception ex)
