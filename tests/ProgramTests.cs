@@ -49,7 +49,7 @@ public class ProgramTests : IDisposable
         Directory.CreateDirectory(Path.Combine(Profiles, "alice"));
         Put("bob/WINDOWS/twain_32.dll", "bob's own");
         Put(".hidden/profile.txt");
-        string exe = BuiltExe("001_TSScanInstallation", "TSScanInstallation.exe");
+        string exe = BuiltExe("TSScan_Installation", "TSScanInstallation.exe");
 
         Run(exe, display: true);
 
@@ -75,7 +75,7 @@ public class ProgramTests : IDisposable
         Put("bob/WINDOWS/twain_32/TSScanDS/file");
         string hidden = Put(".hidden/WINDOWS/twain_32/TSScanDS/file");
 
-        string output = Run(BuiltExe("002_Uninstaller", "Uninstaller.exe"), display: false);
+        string output = Run(BuiltExe("Uninstaller", "Uninstaller.exe"), display: false);
 
         foreach (string folder in folders) Assert.False(Directory.Exists(Path.Combine(Profiles, "alice", folder)));
         Assert.False(Directory.Exists(Path.Combine(Profiles, "bob/WINDOWS/twain_32/TSScanDS")));
